@@ -119,8 +119,7 @@ public class PlayerMoveManager : MonoBehaviourPun
         GlobalRefrences.myPlayerCam.m_YAxis.m_InvertInput = invertY;
         GlobalRefrences.myPlayerCam.m_XAxis.m_InvertInput = invertX;
         GlobalRefrences.myPlayerCam.m_YAxis.m_MaxSpeed = ySensitivity;
-        // Sets the X axis maximum value rather than its speed.
-        GlobalRefrences.myPlayerCam.m_XAxis.m_MaxValue = xSensitivity;
+        GlobalRefrences.myPlayerCam.m_XAxis.m_MaxSpeed = xSensitivity;
 
         ///While Jumping Vector for speed
         jumpSpeedWalk = speed * 2f;

@@ -6,6 +6,8 @@ public class SetName : MonoBehaviour
 {
     ///Need For Access All Indispensible UI Refrences
     public UIRefrences ui;
+    ///Objects tagged ActiveWhenLogin as Start found them; hidden ones are no longer found by tag
+    GameObject[] loginOnes;
 
     /// <summary>
     /// Subscribes on enable and unsubscribes on disable so a disabled object never receives request
@@ -29,7 +31,7 @@ public class SetName : MonoBehaviour
         if(GlobalRefrences.isLogedin){
 
             ///Activate / Deactivate Specific UI elements active after player has logged in
-            GameObject[] ActiveOnes = GameObject.FindGameObjectsWithTag("ActiveWhenLogin");
+            GameObject[] ActiveOnes = loginOnes = GameObject.FindGameObjectsWithTag("ActiveWhenLogin");
             foreach(GameObject g in ActiveOnes){
                 g.SetActive(true);
             }
@@ -51,7 +53,7 @@ public class SetName : MonoBehaviour
             foreach(GameObject g in ActiveOnes){
                 g.SetActive(true);
             }
-            ActiveOnes = GameObject.FindGameObjectsWithTag("ActiveWhenLogin");
+            ActiveOnes = loginOnes = GameObject.FindGameObjectsWithTag("ActiveWhenLogin");
             foreach(GameObject g in ActiveOnes){
                 g.SetActive(false);
             }
@@ -107,7 +109,7 @@ public class SetName : MonoBehaviour
     /// rooms.
     /// </summary>
     public void Confirm(){
-        GameObject[] ActiveOnes = GameObject.FindGameObjectsWithTag("ActiveWhenLogin");
+        GameObject[] ActiveOnes = loginOnes;
             foreach(GameObject g in ActiveOnes){
                 g.SetActive(true);
             }

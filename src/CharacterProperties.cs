@@ -1,0 +1,4 @@
+///For future use: key assignments per input device
+public class CharacterProperties
+{
+}

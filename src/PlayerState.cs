@@ -1,0 +1,2 @@
+///What type of movement the player is doing
+public enum PlayerState { Idle, Walking, Running, Jumping, Falling }
