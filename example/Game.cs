@@ -61,8 +61,8 @@ public static class Game
         ui.fullScreen.onValueChanged.AddListener(settings.FullScreenToggle);
 
         var row = GameObject.Prefab("RoomRow", typeof(RectTransform));
-        UI<TMP_Text>("Name", row.transform);
-        UI<TMP_Text>("Players", row.transform);
+        UI<TMP_Text>("Title", row.transform);
+        UI<TMP_Text>("Count", row.transform);
         var lobby = new GameObject("PunManager").AddComponent<PunManagerLobby>();
         lobby.RoomsPref = row;
         lobby.content = (RectTransform)rooms.transform;
