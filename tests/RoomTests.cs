@@ -13,10 +13,10 @@ public class RoomTests
         string room = Play.Unique("hall");
         Play.Post("/rooms", new { name = room, max = 3, player = "other" });
         Play.Fresh();
-        Play.Until(() => Play.Active("RoomRow(Clone)") && Play.Get<RectTransform>("Rooms").GetComponentsInChildren<TMP_Text>().Any(t => t.text == room));
-        TMP_Text[] texts = Play.Get<RectTransform>("Rooms").GetComponentsInChildren<TMP_Text>();
-        int at = System.Array.FindIndex(texts, t => t.text == room);
-        Assert.Equal("1 / 3", texts[at + 1].text);
+        TMP_Text[] Texts() => Play.Get<RectTransform>("Rooms").GetComponentsInChildren<TMP_Text>();
+        Play.Until(() => Texts().Any(t => t.text == room));
+        int at = System.Array.FindIndex(Texts(), t => t.text == room);
+        Assert.Equal("1 / 3", Texts()[at + 1].text);
     }
 
     [Fact]
@@ -59,7 +59,7 @@ public class RoomTests
         Play.Until(() => !Play.Active("WaitPanel"));
         GameObject mine = GameObject.FindGameObjectWithTag("Player");
         Assert.True(mine.GetComponent<PhotonView>().IsMine);
-        Assert.Equal(0f, mine.transform.position.magnitude);
+        Assert.Equal(GameObject.FindGameObjectWithTag("Spawn Point").transform.position, mine.transform.position);
 
         Play.Post("/rooms/" + room + "/objects", new { id = Play.Unique("o"), prefab = "Scout", owner = "second", x = 1, y = 0, z = 0 });
         Play.Until(() => GameObject.FindGameObjectsWithTag("Player").Length == 2);

@@ -36,6 +36,7 @@ namespace UnityEngine.Networking
         readonly HttpRequestMessage message;
         Task<HttpResponseMessage> sending;
         Task<string> reading;
+        string contentType;
         public UploadHandler uploadHandler;
         public DownloadHandler downloadHandler;
         public Result result { get; private set; }
@@ -59,7 +60,6 @@ namespace UnityEngine.Networking
             if (name != "Content-Type") message.Headers.TryAddWithoutValidation(name, value);
             else contentType = value;
         }
-        string contentType;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
