@@ -18,14 +18,15 @@ using Xunit;
 static class Play
 {
     static readonly HttpClient http = new HttpClient();
-    static readonly string server = StartServer();
+    static readonly string server;
 
-    static string StartServer()
+    /// <summary>Starts the stub server before any helper runs (a static constructor, so not lazily).</summary>
+    static Play()
     {
         WebApplication app = StubServer.Build(new[] { "--urls", "http://127.0.0.1:0" });
         app.Start();
-        Environment.SetEnvironmentVariable("STUB_SERVER", app.Urls.First());
-        return app.Urls.First();
+        server = app.Urls.First();
+        Environment.SetEnvironmentVariable("STUB_SERVER", server);
     }
 
     /// <summary>A fresh engine with the Lobby loaded and started; the game's shared state as at launch.</summary>

@@ -78,10 +78,8 @@ namespace UnityEngine
     {
         [NonSerialized] public GameObject gameObject;
         public Transform transform => gameObject.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>() => gameObject.GetComponentsInChildren<T>();
         public bool CompareTag(string tag) => gameObject.CompareTag(tag);
     }
@@ -96,7 +94,7 @@ namespace UnityEngine
         public Vector3 eulerAngles => rotation.eulerAngles;
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
-        public Transform parent { get => parentT; set => SetParent(value); }
+        public Transform parent => parentT;
 
         public void SetParent(Transform value) => Engine.Change(gameObject, () =>
         {
@@ -149,7 +147,7 @@ namespace UnityEngine
         internal override bool KeepWaiting(float deltaTime) => !isDone;
     }
 
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
@@ -185,7 +183,7 @@ namespace UnityEngine
         internal static string activeScene, pendingScene;
         internal static int frameCount;
 
-        public static string ServerBase => Environment.GetEnvironmentVariable("STUB_SERVER") ?? "http://127.0.0.1:5080";
+        internal static string ServerBase => Environment.GetEnvironmentVariable("STUB_SERVER") ?? "http://127.0.0.1:5080";
 
         /// <summary>Runs one frame that lasts deltaTime seconds before Time.timeScale.</summary>
         public static void Frame(float deltaTime)

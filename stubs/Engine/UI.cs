@@ -45,10 +45,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Behaviour
-    {
-        public float value;
-    }
+    public class Slider : Behaviour { }
 }
 
 namespace UnityEngine.SceneManagement

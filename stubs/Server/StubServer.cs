@@ -51,7 +51,6 @@ public static class StubServer
         {
             JsonNode body = await Body(request);
             string email = (string)body["email"], password = (string)body["password"];
-            if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password)) return Error("MISSING_EMAIL_OR_PASSWORD");
             lock (gate) if (!passwords.TryAdd(email, password)) return Error("EMAIL_EXISTS");
             return Results.Ok(new { kind = "identitytoolkit#SignupNewUserResponse", email });
         });
