@@ -163,7 +163,8 @@ public static class Game
         Engine.Frame(FrameTime);
     }
 
-    static T Find<T>(string name) => Engine.LiveObjects().Where(g => g.name == name).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null)
+    /// <summary>The first active object of that name with a T.</summary>
+    public static T Find<T>(string name) => Engine.LiveObjects().Where(g => g.name == name).Select(g => g.GetComponent<T>()).FirstOrDefault(c => c != null)
         ?? throw new ArgumentException("no active " + typeof(T).Name + " named " + name);
 
     /// <summary>The active objects with their texts and values, then the state the jobs change.</summary>

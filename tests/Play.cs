@@ -75,7 +75,7 @@ static class Play
     }
 
     public static bool Active(string name) => Engine.LiveObjects().Any(g => g.name == name);
-    public static T Get<T>(string name) => Engine.LiveObjects().Where(g => g.name == name).Select(g => g.GetComponent<T>()).First(c => c != null);
+    public static T Get<T>(string name) => Game.Find<T>(name);
     public static string Text(string name) => Get<TMP_Text>(name).text;
     public static string Unique(string what) => what + Guid.NewGuid().ToString("N")[..8];
 

@@ -232,10 +232,11 @@ namespace UnityEngine
 
         internal static GameObject Root(GameObject g) => g.transform.parent == null ? g : Root(g.transform.parent.gameObject);
         internal static IEnumerable<GameObject> Tree(GameObject g) => new[] { g }.Concat(g.transform.children.ToList().SelectMany(c => Tree(c.gameObject)));
-        public static IEnumerable<GameObject> LiveObjects() => all.Where(g => !g.destroyed && Root(g).inScene && g.activeInHierarchy);
+        public static IEnumerable<GameObject> LiveObjects() => all.Where(IsLive);
         internal static IEnumerable<GameObject> Prefabs() => all.Where(g => g.transform.parent == null && !g.inScene && !g.destroyed);
         public static IEnumerable<T> Live<T>() => LiveObjects().SelectMany(g => g.components.OfType<T>());
-        static bool IsLive(Component c) => !c.gameObject.destroyed && Root(c.gameObject).inScene && c.gameObject.activeInHierarchy && (!(c is Behaviour b) || b.on);
+        static bool IsLive(GameObject g) => !g.destroyed && Root(g).inScene && g.activeInHierarchy;
+        static bool IsLive(Component c) => IsLive(c.gameObject) && (!(c is Behaviour b) || b.on);
 
         /// <summary>Makes a change to an object, then calls Awake/OnEnable or OnDisable on the behaviours it turned on or off.</summary>
         internal static void Change(GameObject g, Action change)
