@@ -12,7 +12,7 @@ public class PlayerAnimationController : MonoBehaviourPun
     ///Speed For Walking And Running
     private float speed;
 
-    private void Start () {
+    private void OnEnable () {
         ///For Multiplayer
         if(PhotonNetwork.InRoom && !photonView.IsMine)return;
         ///Attach Animator
@@ -27,7 +27,7 @@ public class PlayerAnimationController : MonoBehaviourPun
 	}
 
     /// <summary>
-    /// Uses the same ownership check as Start so only instances that subscribed unsubscribe.
+    /// Uses the same ownership check as OnEnable so only instances that subscribed unsubscribe.
     /// </summary>
     private void OnDisable(){
         ///For Multiplayer

@@ -209,9 +209,10 @@ public class PlayerMoveManager : MonoBehaviourPun
 
     ///Handles Gravity
     void HandleGravity() {
-        // Velocity keeps growing downward even when grounded; a jump replaces it.
+        // Once the controller stands on the ground, velocity holds at groundedGravity; a jump replaces it.
         velocityY -= gravity * gravityMultiplier * Time.deltaTime;
         controller.Move(Vector3.up * velocityY * Time.deltaTime);
+        if (controller.isGrounded) velocityY = groundedGravity;
     }
 
     ///Manages State, Raycast To Check if player is Grounded
@@ -254,8 +255,8 @@ public class PlayerMoveManager : MonoBehaviourPun
         ///Checking if player is on the ground
         if (isGrounded){
             ///Checking Jump State
-            if (jumpPressed){
-                ///Jump has been pressed and now it will switch to idle state
+            if (jumpPressed && controller.isGrounded){
+                ///Jump has landed and now it will switch to idle state
                 characterState.playerState = PlayerState.Idle;
                 jumpPressed = false;
             }else if(!jumpPressed && Input.GetKey(KeyCode.Space)){

@@ -30,12 +30,13 @@ public class PunManagerLobby : MonoBehaviourPunCallbacks{
     }
     
     /// <summary>
-    /// Photon passes only changed rooms here, so clearing first leaves the list holding just the
-    /// latest batch.
+    /// Photon passes only changed rooms here, so each replaces its old entry and removed ones leave.
     /// </summary>
     public override void OnRoomListUpdate(List<RoomInfo> List){
-        roomList.Clear();
-        roomList.AddRange(List);
+        foreach(RoomInfo info in List){
+            roomList.RemoveAll(r => r.Name == info.Name);
+            if(!info.RemovedFromList) roomList.Add(info);
+        }
         Refresh();
     }
     public void Refresh(){

@@ -72,6 +72,7 @@ public class UserInfoRequest : MonoBehaviour
 
             else
             {
+                OnFailure?.Invoke("Failed Verifying");
                 Debug.Log("Fail" + www.result.ToString());
             }
 
@@ -148,7 +149,7 @@ public class UserInfoRequest : MonoBehaviour
             yield return www.SendWebRequest();
 
 
-            if (www.result == UnityEngine.Networking.UnityWebRequest.Result.Success)
+            if (www.result == UnityEngine.Networking.UnityWebRequest.Result.Success && www.downloadHandler.text != "null")
             {
                 Debug.Log(www.downloadHandler.text);
                 GlobalRefrences.userInfo = JsonConvert.DeserializeObject<UserInfo>(www.downloadHandler.text);

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class AccountTests
@@ -44,5 +45,32 @@ public class AccountTests
         Play.Until(() => GlobalRefrences.isLogedin);
         Assert.Equal("Bob", Play.Text("UserName"));
         Assert.True(Play.Active("Join"));
+    }
+
+    [Fact]
+    public void UnreachableServerOrMissingRecordReportsAFailure()
+    {
+        string mail = Play.Unique("bare") + "@mail.test", failure = null, server = Environment.GetEnvironmentVariable("STUB_SERVER");
+        Play.Fresh();
+        UserInfoRequest.Failure failed = error => failure = error;
+        UserInfoRequest.OnFailure += failed;
+        try
+        {
+            Environment.SetEnvironmentVariable("STUB_SERVER", "http://127.0.0.1:9");
+            Play.Do("type Mail " + mail, "click Verify");
+            Play.Until(() => failure != null);
+            Assert.Equal("Failed Verifying", failure);
+            Environment.SetEnvironmentVariable("STUB_SERVER", server);
+            Play.Post("/identitytoolkit/v3/relyingparty/signupNewUser", new { email = mail, password = "pw" });
+            UnityEngine.Object.FindObjectOfType<UserInfoRequest>().LoginUser(new User { email = mail, password = "pw" });
+            Play.Until(() => failure != "Failed Verifying");
+        }
+        finally
+        {
+            UserInfoRequest.OnFailure -= failed;
+            Environment.SetEnvironmentVariable("STUB_SERVER", server);
+        }
+        Assert.Equal("Failed getting User Info", failure);
+        Assert.False(GlobalRefrences.isLogedin);
     }
 }

@@ -27,10 +27,13 @@ public class GameTests
         Assert.Equal(PlayerState.Jumping, move.characterState.playerState);
         Assert.True(player.transform.position.y > 0f);
         Play.Frames(10);
-        Assert.Equal(PlayerState.Falling, move.characterState.playerState);
+        Assert.Equal(PlayerState.Jumping, move.characterState.playerState);
         Play.Frames(60);
         Assert.Equal(0f, player.transform.position.y);
         Assert.Equal(PlayerState.Idle, move.characterState.playerState);
+        Play.Do("hold D", "hold LeftShift");
+        Play.Until(() => player.transform.position.y < 0f);
+        Assert.True(player.transform.position.y > -0.1f);
     }
 
     [Fact]
@@ -51,7 +54,11 @@ public class GameTests
         Play.Do("press Space");
         Assert.True(animator.GetBool("Jump"));
         Play.Frames(10);
+        Assert.True(animator.GetBool("Jump"));
+        Play.Frames(60);
         Assert.False(animator.GetBool("Jump"));
+        animator.transform.position = new Vector3(30, 0, 0);
+        Play.Frames(1);
         Assert.False(animator.GetBool("Grounded"));
     }
 

@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Photon.Pun;
+using Photon.Realtime;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,6 +19,13 @@ public class RoomTests
         Play.Until(() => Texts().Any(t => t.text == room));
         int at = System.Array.FindIndex(Texts(), t => t.text == room);
         Assert.Equal("1 / 3", Texts()[at + 1].text);
+        var lobby = Object.FindObjectOfType<PunManagerLobby>();
+        lobby.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = Play.Unique("yard"), MaxPlayers = 2 } });
+        Play.Frames(1);
+        Assert.Contains(Texts(), t => t.text == room);
+        lobby.OnRoomListUpdate(new List<RoomInfo> { new RoomInfo { Name = room, RemovedFromList = true } });
+        Play.Frames(1);
+        Assert.DoesNotContain(Texts(), t => t.text == room);
     }
 
     [Fact]

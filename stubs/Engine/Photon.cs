@@ -17,6 +17,7 @@ namespace Photon.Realtime
         public string Name { get; set; }
         public int PlayerCount { get; set; }
         public int MaxPlayers { get; set; }
+        public bool RemovedFromList { get; set; }
     }
 
     public class Room : RoomInfo
@@ -119,9 +120,8 @@ namespace Photon.Pun
         static GameObject Spawn(SpawnedObject spawned, bool mine)
         {
             GameObject prefab = Engine.Prefabs().FirstOrDefault(p => p.name == spawned.Prefab);
-            GameObject copy = UnityEngine.Object.Instantiate(prefab, new Vector3(spawned.X, spawned.Y, spawned.Z), Quaternion.identity);
-            copy.GetComponent<PhotonView>().IsMine = mine;
-            return copy;
+            // The view's owner is set before the copy turns on, so OnEnable already sees IsMine.
+            return Engine.Copy(prefab, null, t => { t.position = new Vector3(spawned.X, spawned.Y, spawned.Z); t.GetComponent<PhotonView>().IsMine = mine; });
         }
 
         static bool Enter(string answer)

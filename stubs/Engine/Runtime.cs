@@ -180,11 +180,15 @@ namespace UnityEngine
     /// <summary>Moves its object, whose position is its feet, and stops it on top of a solid box below.</summary>
     public class CharacterController : Collider
     {
+        /// <summary>Whether the last Move was stopped by the ground below.</summary>
+        public bool isGrounded { get; private set; }
+
         public void Move(Vector3 motion)
         {
             Vector3 from = transform.position, to = from + motion;
+            isGrounded = false;
             foreach (BoxCollider box in Physics.Solids())
-                if (motion.y < 0 && box.Under(to) && from.y >= box.Max.y - 1e-4f && to.y < box.Max.y) to.y = box.Max.y;
+                if (motion.y < 0 && box.Under(to) && from.y >= box.Max.y - 1e-4f && to.y < box.Max.y) { to.y = box.Max.y; isGrounded = true; }
             transform.position = to;
         }
     }
