@@ -86,9 +86,9 @@ public class UserInfoRequest : MonoBehaviour
         using (UnityEngine.Networking.UnityWebRequest www = new UnityEngine.Networking.UnityWebRequest("https://www.googleapis.com/identitytoolkit/v3/relyingparty/signupNewUser?key=YOUR_API_KEY", "POST"))
 
         {
-            var jsonTSend = new System.Text.UTF8Encoding().GetBytes(JsonUtility.ToJson(user));
+            var jsonToSend = new System.Text.UTF8Encoding().GetBytes(JsonUtility.ToJson(user));
 
-            www.uploadHandler = (UploadHandler)new UploadHandlerRaw(jsonTSend);
+            www.uploadHandler = new UploadHandlerRaw(jsonToSend);
         
             yield return www.SendWebRequest();
 
@@ -116,7 +116,7 @@ public class UserInfoRequest : MonoBehaviour
         {
             var jsonToSend = new System.Text.UTF8Encoding().GetBytes(JsonUtility.ToJson(user));
 
-            www.uploadHandler = (UploadHandler)new UploadHandlerRaw(jsonToSend);
+            www.uploadHandler = new UploadHandlerRaw(jsonToSend);
         
             yield return www.SendWebRequest();
 
