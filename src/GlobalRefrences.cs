@@ -22,7 +22,7 @@ public static class GlobalRefrences
     /// <summary>
     /// Used as MaxPlayers when creating a room, so spawning waits for two players.
     /// </summary>
-    public static int playerCount = 2;
+    public static int maxPlayers = 2;
     /// <summary>
     /// Seconds counted down by CountdownTrigger, one per second.
     /// </summary>

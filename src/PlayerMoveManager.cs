@@ -78,7 +78,7 @@ public class PlayerMoveManager : MonoBehaviourPun
 
     ///Reading the actual vector of the movement from the joystick or WASD/ Up Down Left Right 
     [HideInInspector]
-    private Vector3 currentAxisMag;
+    private Vector3 currentAxis;
 
     ///Gravity For Player
     [Header("Gravity")]
@@ -168,8 +168,8 @@ public class PlayerMoveManager : MonoBehaviourPun
             StateManager();
             Jump();
             ///Get Input From User
-            currentAxisMag = new Vector3(Input.GetAxisRaw("Horizontal"), 0, Input.GetAxisRaw("Vertical")).normalized;
-            MoveManager(currentAxisMag);
+            currentAxis = new Vector3(Input.GetAxisRaw("Horizontal"), 0, Input.GetAxisRaw("Vertical")).normalized;
+            MoveManager(currentAxis);
             ///Adding Gravity
             HandleGravity();
         }
@@ -227,7 +227,7 @@ public class PlayerMoveManager : MonoBehaviourPun
             isGrounded = false;
          }
          ///Code to check which state player is in
-         if(isGrounded && currentAxisMag.magnitude < .1f && !jumpPressed){
+         if(isGrounded && currentAxis.magnitude < .1f && !jumpPressed){
              ///If Player Is Idle on the ground
              characterState.playerState = PlayerState.Idle;
              OnIdle?.Invoke();
@@ -238,11 +238,11 @@ public class PlayerMoveManager : MonoBehaviourPun
          }
          // The walk and run tests compare speedDefault exactly with speed and runSpeed, so any
          // other value raises neither event.
-         if(isGrounded && currentAxisMag.magnitude >= .1f && speedDefault == speed && !jumpPressed){
+         if(isGrounded && currentAxis.magnitude >= .1f && speedDefault == speed && !jumpPressed){
              ///If Player Is Walking on the ground
              characterState.playerState = PlayerState.Walking;
              OnWalk?.Invoke();
-         }else if(isGrounded && currentAxisMag.magnitude >= .1f && speedDefault == runSpeed && !jumpPressed){
+         }else if(isGrounded && currentAxis.magnitude >= .1f && speedDefault == runSpeed && !jumpPressed){
              ///If Player Is Running on the ground
              characterState.playerState = PlayerState.Running;
              OnRun?.Invoke(); 

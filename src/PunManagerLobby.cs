@@ -32,8 +32,8 @@ public class PunManagerLobby : MonoBehaviourPunCallbacks{
     /// <summary>
     /// Photon passes only changed rooms here, so each replaces its old entry and removed ones leave.
     /// </summary>
-    public override void OnRoomListUpdate(List<RoomInfo> List){
-        foreach(RoomInfo info in List){
+    public override void OnRoomListUpdate(List<RoomInfo> rooms){
+        foreach(RoomInfo info in rooms){
             roomList.RemoveAll(r => r.Name == info.Name);
             if(!info.RemovedFromList) roomList.Add(info);
         }
@@ -74,7 +74,7 @@ public class PunManagerLobby : MonoBehaviourPunCallbacks{
         
         //if Lobby is create room , Lobby is join to join a room
         if(GlobalRefrences.Room == Room.Create){
-            PhotonNetwork.CreateRoom(GlobalRefrences.RoomName, new RoomOptions{ MaxPlayers = GlobalRefrences.playerCount }, null);
+            PhotonNetwork.CreateRoom(GlobalRefrences.RoomName, new RoomOptions{ MaxPlayers = GlobalRefrences.maxPlayers }, null);
         }
         else if(GlobalRefrences.Room == Room.Join){
             PhotonNetwork.JoinRoom(GlobalRefrences.RoomName);

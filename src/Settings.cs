@@ -41,7 +41,7 @@ public class Settings : MonoBehaviour
         GlobalRefrences.resolutions = Screen.resolutions;
         resolution.ClearOptions ();
 
-        List < string > options1 = new List<string>();
+        List < string > resolutionOptions = new List<string>();
 
         int crntResIndex = 0;
 
@@ -50,14 +50,14 @@ public class Settings : MonoBehaviour
         for (int i = 0; i < GlobalRefrences.resolutions.Length; i++)
         {
             string option = GlobalRefrences.resolutions[i].width + "x" + GlobalRefrences.resolutions[i].height;
-            options1.Add(option);
+            resolutionOptions.Add(option);
 
             if (GlobalRefrences.resolutions[i].width == Screen.currentResolution.width && GlobalRefrences.resolutions[i].height == Screen.currentResolution.height) {
                 crntResIndex = i;
             }
         }
         
-        resolution.AddOptions(options1);
+        resolution.AddOptions(resolutionOptions);
         resolution.value = crntResIndex;
         resolution.RefreshShownValue();
     }
@@ -111,9 +111,9 @@ public class Settings : MonoBehaviour
         Screen.SetResolution(res.width, res.height, Screen.fullScreen);
     }
 
-    public void FullScreenToggle(bool Toggle)
+    public void FullScreenToggle(bool isFullScreen)
     {
-        Screen.fullScreen = Toggle;
+        Screen.fullScreen = isFullScreen;
     }
 
     public void Quality(int quality)
